@@ -1,0 +1,104 @@
+using UnityEngine;
+using System;
+
+public class GameServiceManager : SbAbstractManager {
+
+	public static event Action<bool> onLoginChange;
+
+	private bool isInitialized = false;
+	int isLoggedIn = 0;
+    private SettingsManager.GameService usedGameService;
+
+	public string clientId;
+	public static GameServiceManager Get() { 
+		GameServiceManager lmInstance = SbManagerProvider.Get<GameServiceManager>();
+		lmInstance.Initialize();
+		return lmInstance;
+	}
+
+	void Awake() {
+        SettingsManager.GameService usingGS = SettingsManager.Get().CurrentGameService;
+    }
+	
+	public bool loggedIn {
+		get {
+			return isLoggedIn == 1;
+		}
+	}
+
+	public void Initialize() {
+		if (isInitialized)
+			return;
+		isInitialized = true;
+		usedGameService = SettingsManager.Get().CurrentGameService;
+
+        Debug.Log("GameServiceManager: Initializing");
+		Debug.Log("GameServiceManager: Initialized");
+	}
+
+    void onLoginSuccess(string userId)
+    {
+		Debug.Log("GameServiceManager: Login successful: " + userId);
+
+		isLoggedIn = 1;
+
+		if(onLoginChange != null) {
+			onLoginChange(true);
+		}
+    }
+
+    void onLoginFailure(string message)
+    {
+        Debug.Log("GameServiceManager: Login failed..:" + message);
+        isLoggedIn = -1;
+    }
+
+    public void Login()
+    {
+		if (loggedIn) {
+			Debug.Log("GameServiceManager: Login riggered but already logged in");
+			return;
+		}
+		Debug.Log("GameServiceManager: Try logging in");
+	}
+	
+	public void Logout() {
+		if (!loggedIn) {
+			Debug.Log("GameServiceManager: Logout triggered but not logged in");
+			return;
+		}
+		Debug.Log("GameServiceManager: Try logging out");
+
+		isLoggedIn = -1;
+
+		if(onLoginChange != null) {
+			onLoginChange(false);
+		}
+	}
+
+	
+	public bool submitScore (string leaderboardId, long score)	{
+		return true;
+	}
+
+	public bool openAchievements() {
+		return true;
+	}
+
+	public bool openHighscores() {
+		return true;
+	}
+
+	public bool UnlockAchievement(string achievementId, float unusedOnAndroid = 0)
+    {
+		return true;
+	}
+	
+	public bool IncrementAchievement(string achievementId, int increment) {
+		return true;
+	}
+
+	public bool RevealAchievement(string achievementId) {
+		return true;
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Gender : MonoBehaviour {
+
+    public GenderManager.Gender gender;
+
+}

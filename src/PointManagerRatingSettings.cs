@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class PointManagerRatingSettings {
+	public PointManager.Rating rating;
+	public float relativePointsNeeded;
+}
