@@ -211,7 +211,7 @@ public class GameSceneController : MonoBehaviour
 	    #region gender 
 	    genderManager = GenderManager.Get();
 	    genderManager.ResetPlayerGender();
-	    playerGenderChar = genderManager.GetPlayerGender() == PlayerGender.MALE ? "m" : "f";
+	    playerGenderChar = genderManager.GetPlayerGender() == GenderManager.Gender.Male ? "m" : "f";
 	    #endregion
 	    #region HUD Displays
 	    #region item score
@@ -369,7 +369,7 @@ public class GameSceneController : MonoBehaviour
 			if (lives <= 0 && !dying) {
 				StartCoroutine(HandlePlayerDeath(0));
 			} else {
-				var gender = currentEnemy.GetComponent<Gender>().gender == PlayerGender.MALE ? "m" : "f";
+				var gender = currentEnemy.GetComponent<Gender>().gender == GenderManager.Gender.Male ? "m" : "f";
 
 				SoundManager.PlaySfx("game_enemy_damage_" + gender);
 			}
@@ -613,7 +613,7 @@ public class GameSceneController : MonoBehaviour
 
 	    Instantiate(enemyHurtEffect, currentEnemy.transform.FindChild("EnemyMesh/HeartDamage/BloodLarge").position, Quaternion.identity);
 
-		var gender = currentEnemy.GetComponent<Gender>().gender == PlayerGender.MALE ? "m" : "f";
+		var gender = currentEnemy.GetComponent<Gender>().gender == GenderManager.Gender.Male ? "m" : "f";
 
 		SoundManager.PlaySfx("game_enemy_damage_" + gender);
 	}
@@ -948,7 +948,7 @@ public class GameSceneController : MonoBehaviour
 
 		ShakeNow(intensity, decay);
 		
-		var gender = currentEnemy.GetComponent<Gender>().gender == PlayerGender.MALE ? "m" : "f";
+		var gender = currentEnemy.GetComponent<Gender>().gender == GenderManager.Gender.Male ? "m" : "f";
 
 		SoundManager.PlaySfx("game_player_death_" + gender);
 		SoundManager.PlaySfx("game_enemy_heart_explode");

@@ -27,7 +27,7 @@ public class IntroController : MonoBehaviour
         string title;
 
         int titleVariant = GetRandomTextIndex(numOfTitleVariants);
-        string pupilGender = GenderManager.Get().GetPlayerGender() == TextGender.Male ? "M" : "F";
+        string pupilGender = GenderManager.Get().GetPlayerGender() == GenderManager.Gender.Male ? "M" : "F";
         title = Localizer.Get("INTRO_PUPIL_TITLE_VAR" + titleVariant + pupilGender, true);
         Localizer.SetReplacement("pupil-text", title);
 
@@ -38,7 +38,7 @@ public class IntroController : MonoBehaviour
         text = Localizer.Get("INTRO_MASTER_GAME_LINE2_VAR" + GetRandomTextIndex(numOfMasterTextLine2Variants), true);
         masterTextLine2.text = text;
 
-        string masterGender = GenderManager.Get().GetMentorGender() == TextGender.Male ? "M" : "F";
+        string masterGender = GenderManager.Get().GetMentorGender() == GenderManager.Gender.Male ? "M" : "F";
         title = Localizer.Get("INTRO_MASTER_TITLE_VAR" + titleVariant + masterGender, true);
         Localizer.SetReplacement("master-title", title);
 

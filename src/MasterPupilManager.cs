@@ -142,3 +142,7 @@ public class MasterPupilMaterial {
 	public GenderManager.Gender gender;
 	public bool forZenMode;
 }
+
+public enum MasterPupilType {
+	Master, Pupil
+}

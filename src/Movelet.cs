@@ -23,11 +23,12 @@ using System.Collections.Generic;
 ///
 /// </summary>
 
-// Added an empty interface to work around a problem with MonoDevelop 3.0.1:
+// Added an interface to work around a problem with MonoDevelop 3.0.1:
 // http://forums.xamarin.com/discussion/12010/parse-error-in-class-declaration-with-mixed-inheritance
 // This is supposed to be fixed in Monodevelop 3.0.3.
 public interface ITouchEverywhere
 {
+    bool OnTouch(AbstractedTouch touch);
 }
 
 public class Movelet : MonoBehaviour, ITouchEverywhere

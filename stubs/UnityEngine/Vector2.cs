@@ -1,0 +1,37 @@
+// Stand-in for the engine's Vector2: a point or direction in 2D (screen positions, offsets).
+using System;
+using System.Globalization;
+
+namespace UnityEngine {
+	public struct Vector2 {
+		public float x, y;
+
+		public Vector2(float x, float y) { this.x = x; this.y = y; }
+
+		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
+
+		public float sqrMagnitude { get { return x * x + y * y; } }
+		public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
+		public Vector2 normalized {
+			get {
+				float m = magnitude;
+				return m > 1e-5f ? this / m : zero;
+			}
+		}
+
+		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
+
+		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
+		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
+		public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
+		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
+		public static Vector2 operator *(float d, Vector2 a) { return a * d; }
+		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
+		public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).sqrMagnitude < 1e-10f; }
+		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
+		public override bool Equals(object other) { return other is Vector2 && this == (Vector2)other; }
+		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
+
+		public override string ToString() { return "(" + x.ToString("F1", CultureInfo.InvariantCulture) + ", " + y.ToString("F1", CultureInfo.InvariantCulture) + ")"; }
+	}
+}
