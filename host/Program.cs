@@ -148,8 +148,10 @@ public static class Program {
 			}
 			LineRenderer lineRenderer = go.GetComponent<LineRenderer>();
 			if (lineRenderer && lineRenderer.enabled) {
-				foreach (Vector3 position in lineRenderer.Positions) {
-					Console.WriteLine("line " + go.name + " point at " + Point(ScreenPoint(position)));
+				foreach (Vector3 position in lineRenderer.positions) {
+					Vector3 world = lineRenderer.useWorldSpace ? position
+						: go.transform.position + go.transform.rotation * Vector3.Scale(position, go.transform.WorldScale);
+					Console.WriteLine("line " + go.name + " point at " + Point(ScreenPoint(world)));
 				}
 			}
 		}

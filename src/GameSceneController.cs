@@ -235,6 +235,7 @@ public class GameSceneController : MonoBehaviour
 	    enemyHitpointManager = EnemyHitpointManager.Get();
         enemyHitpointManager.StartLevel();
         masterPupilManager = MasterPupilManager.Get();
+        masterPupilManager.SetZenMode(isZenMode);
         masterPupilManager.AdvanceToNextColor();
         #region setup level
         if (isZenMode)
@@ -711,6 +712,7 @@ public class GameSceneController : MonoBehaviour
     private void EndWaveDisplay()
     {
         waveRating.onDone -= EndWaveDisplay;
+        pointManager.ResetWave();
         StartCoroutine(TurnCamAndRestart());
     }
 

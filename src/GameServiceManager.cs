@@ -33,6 +33,8 @@ public class GameServiceManager : SbAbstractManager {
 		usedGameService = SettingsManager.Get().CurrentGameService;
 
         Debug.Log("GameServiceManager: Initializing");
+		GameServices.loginSucceededEvent += onLoginSuccess;
+		GameServices.loginFailedEvent += onLoginFailure;
 		Debug.Log("GameServiceManager: Initialized");
 	}
 
@@ -60,6 +62,7 @@ public class GameServiceManager : SbAbstractManager {
 			return;
 		}
 		Debug.Log("GameServiceManager: Try logging in");
+		GameServices.Login();
 	}
 	
 	public void Logout() {
@@ -68,6 +71,7 @@ public class GameServiceManager : SbAbstractManager {
 			return;
 		}
 		Debug.Log("GameServiceManager: Try logging out");
+		GameServices.Logout();
 
 		isLoggedIn = -1;
 
@@ -78,27 +82,27 @@ public class GameServiceManager : SbAbstractManager {
 
 	
 	public bool submitScore (string leaderboardId, long score)	{
-		return true;
+		return GameServices.SubmitScore(leaderboardId, score);
 	}
 
 	public bool openAchievements() {
-		return true;
+		return GameServices.ShowAchievements();
 	}
 
 	public bool openHighscores() {
-		return true;
+		return GameServices.ShowLeaderboards();
 	}
 
 	public bool UnlockAchievement(string achievementId, float unusedOnAndroid = 0)
     {
-		return true;
+		return GameServices.UnlockAchievement(achievementId, unusedOnAndroid);
 	}
 	
 	public bool IncrementAchievement(string achievementId, int increment) {
-		return true;
+		return GameServices.IncrementAchievement(achievementId, increment);
 	}
 
 	public bool RevealAchievement(string achievementId) {
-		return true;
+		return GameServices.RevealAchievement(achievementId);
 	}
 }

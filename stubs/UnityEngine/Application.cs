@@ -3,10 +3,8 @@
 using System;
 using System.IO;
 
-namespace UnityEngine
-{
-	public static class Application
-	{
+namespace UnityEngine {
+	public static class Application {
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 
 		public static bool isPlaying { get { return true; } }

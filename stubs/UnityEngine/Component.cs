@@ -1,8 +1,6 @@
 // Stand-in for the engine's Component and Behaviour: the owning object, lookups and messages; enabled.
-namespace UnityEngine
-{
-	public class Component : Object
-	{
+namespace UnityEngine {
+	public class Component : Object {
 		internal GameObject owner;
 
 		public GameObject gameObject { get { return owner; } }
@@ -34,8 +32,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Behaviour : Component
-	{
+	public class Behaviour : Component {
 		internal bool isEnabled = true;
 
 		public bool enabled {

@@ -4,19 +4,16 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-namespace UnityEngine
-{
+namespace UnityEngine {
 	public class YieldInstruction { }
 
-	public sealed class WaitForSeconds : YieldInstruction
-	{
+	public sealed class WaitForSeconds : YieldInstruction {
 		internal float seconds;
 
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class Coroutine : YieldInstruction
-	{
+	public sealed class Coroutine : YieldInstruction {
 		internal static List<Coroutine> running = new List<Coroutine>();
 		internal MonoBehaviour owner;
 		internal string methodName;

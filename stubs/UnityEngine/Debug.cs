@@ -1,10 +1,8 @@
 // Stand-in for the engine's Debug log: prints to the console.
 using System;
 
-namespace UnityEngine
-{
-	public static class Debug
-	{
+namespace UnityEngine {
+	public static class Debug {
 		public static void Log(object message) { Console.WriteLine(message); }
 
 		public static void LogWarning(object message) { Console.WriteLine("[warning] " + message); }

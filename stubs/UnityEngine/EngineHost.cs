@@ -2,10 +2,8 @@
 using System;
 using System.Collections.Generic;
 
-namespace UnityEngine
-{
-	public static class EngineHost
-	{
+namespace UnityEngine {
+	public static class EngineHost {
 		static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static bool inFrame, quitPending, quit;
 		internal static int frameCount;

@@ -1,6 +1,5 @@
 // Stand-in for the engine's enumerations that the scripts use.
-namespace UnityEngine
-{
+namespace UnityEngine {
 	public enum Space { World = 0, Self = 1 }
 
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }

@@ -2,10 +2,8 @@
 using System;
 using System.Collections.Generic;
 
-namespace UnityEngine
-{
-	public sealed class GameObject : Object
-	{
+namespace UnityEngine {
+	public sealed class GameObject : Object {
 		internal static List<GameObject> all = new List<GameObject>();
 		internal List<Component> components = new List<Component>();
 		internal bool keep;
@@ -15,8 +13,6 @@ namespace UnityEngine
 		public int layer;
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name) {
 			this.name = name;
 			ownTransform = new Transform();
@@ -25,6 +21,8 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return ownTransform; } }
+
+		public GameObject gameObject { get { return this; } }
 
 		public bool activeSelf { get { return active; } }
 
@@ -73,8 +71,10 @@ namespace UnityEngine
 
 		internal void Wake() {
 			foreach (MonoBehaviour mb in Behaviours()) {
-				if (mb.destroyed || !activeInHierarchy)
+				if (!activeInHierarchy)
 					return;
+				if (mb.destroyed)
+					continue;
 				if (!mb.awoken) {
 					mb.awoken = true;
 					mb.Message("Awake", null);

@@ -2,17 +2,14 @@
 // one frame at a time; the mouse is emulated from finger 0 as on a phone.
 using System.Collections.Generic;
 
-namespace UnityEngine
-{
-	public struct Touch
-	{
+namespace UnityEngine {
+	public struct Touch {
 		public int fingerId;
 		public Vector2 position;
 		public TouchPhase phase;
 	}
 
-	public static class Input
-	{
+	public static class Input {
 		static Touch[] current = new Touch[0];
 		static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		static Touch? nextTouch;

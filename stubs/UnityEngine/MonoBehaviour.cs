@@ -5,10 +5,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
-namespace UnityEngine
-{
-	public class MonoBehaviour : Behaviour
-	{
+namespace UnityEngine {
+	public class MonoBehaviour : Behaviour {
 		internal static List<MonoBehaviour> all = new List<MonoBehaviour>();
 		internal bool awoken, isOn, started;
 

@@ -6,8 +6,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
-namespace UnityEngine
-{
+namespace UnityEngine {
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class SerializeField : Attribute { }
 
@@ -15,8 +14,7 @@ namespace UnityEngine
 		public UnityException(string message) : base(message) { }
 	}
 
-	public class Object
-	{
+	public class Object {
 		string objectName = "";
 		internal bool destroyed;
 		static List<KeyValuePair<Object, double>> dueDestroys = new List<KeyValuePair<Object, double>>();
@@ -167,7 +165,7 @@ namespace UnityEngine
 			return go;
 		}
 
-		// Serialized fields: public or [SerializeField], not static/readonly/[NonSerialized], of a serializable type;
+		// Serialized fields: public or [SerializeField], not static or readonly, of a serializable type;
 		// for components, those declared below the engine's base classes.
 		static Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
 
@@ -178,7 +176,7 @@ namespace UnityEngine
 			for (Type t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(Component)
 				&& t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-					if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializable(f.FieldType))
+					if (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializable(f.FieldType))
 						fields.Add(f);
 			return fieldCache[type] = fields.ToArray();
 		}

@@ -3,15 +3,12 @@
 using System;
 using System.IO;
 
-namespace UnityEngine
-{
-	public class TextAsset : Object
-	{
+namespace UnityEngine {
+	public class TextAsset : Object {
 		public string text { get; internal set; }
 	}
 
-	public static class Resources
-	{
+	public static class Resources {
 		public static Object Load(string path) {
 			string full = Path.Combine(AppContext.BaseDirectory, "Resources", path);
 			string dir = Path.GetDirectoryName(full), file = Path.GetFileName(full);

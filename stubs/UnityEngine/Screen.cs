@@ -1,8 +1,6 @@
 // Stand-in for the engine's Screen: the device's screen size in pixels, set by the start.
-namespace UnityEngine
-{
-	public static class Screen
-	{
+namespace UnityEngine {
+	public static class Screen {
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
 	}

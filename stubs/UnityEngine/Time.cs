@@ -1,8 +1,6 @@
 // Stand-in for the engine's Time: a fixed 1/30 s of real time a frame; deltaTime and time follow timeScale.
-namespace UnityEngine
-{
-	public static class Time
-	{
+namespace UnityEngine {
+	public static class Time {
 		const double Step = 1.0 / 30.0;
 		static double scaledNow, unscaledNow;
 		static float delta;

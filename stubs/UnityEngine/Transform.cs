@@ -2,10 +2,8 @@
 // Translate/Rotate/LookAt and lookup of children by path.
 using System.Collections.Generic;
 
-namespace UnityEngine
-{
-	public class Transform : Component
-	{
+namespace UnityEngine {
+	public class Transform : Component {
 		internal List<Transform> children = new List<Transform>();
 		Transform parentTransform;
 		Vector3 localPos = Vector3.zero;

@@ -7,7 +7,6 @@ namespace UnityEngine {
 		public float x, y, z;
 
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
 		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
@@ -24,8 +23,6 @@ namespace UnityEngine {
 				return m > 1e-5f ? this / m : zero;
 			}
 		}
-
-		public void Set(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
 		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
