@@ -39,6 +39,22 @@ public class MenuTests {
 		Assert.DoesNotContain("helpPage", screens[6]);
 	}
 
+	[Fact]
+	public void StatsAfterAGameAreRecordedMarkedAnimatedSkippedThenClosed() {
+		// seed 1: one item finished, one enemy killed, then the back key twice ends the game
+		string output = Play("seed 1\ntap start\nwait 14.6333\ntouch began 391 560\ntouch ended 391 560\nwait 20\n"
+			+ "back\nwait 0.2\nback\nwait 4\nshow\ntap closeGameStats\nwait 2\nshow\ntap closeGameStats\nwait 0.5\n"
+			+ "tap highscore\nwait 0.1\nshow\n");
+		string[] screens = Screens(output);
+		Assert.Contains("text killDisplay \"1\"", screens[0]);
+		Assert.Contains("text killNewRecord \"New record!\"", screens[0]);
+		Assert.Contains("[sound] game_wave_rating", After(output, "wait 4")); // the stats animate
+		Assert.DoesNotContain("[sound]", After(output, "wait 2")); // the first tap skipped the rest
+		Assert.Contains("text killDisplay \"1\"", screens[1]);
+		Assert.DoesNotContain("killDisplay", screens[2]); // the second tap closed them
+		Assert.Contains("text highscoreList \"10", screens[2]); // the game's points are in the table
+	}
+
 	static string Page(int page) {
 		return new[] { "Touch each glowing", "When a mark moves", "Hit without missing" }[page - 1];
 	}
