@@ -14,9 +14,7 @@ public static class Program {
 		Application.platform = RuntimePlatform.Android;
 		Screen.width = 1280;
 		Screen.height = 720;
-		EngineHost.RegisterScene(Levels.MENU, () => { Managers.BuildOnce(); MenuScene.Build(); });
-		EngineHost.RegisterScene(Levels.GAME, () => { Managers.BuildOnce(); GameScene.Build(false); });
-		EngineHost.RegisterScene(Levels.ZEN, () => { Managers.BuildOnce(); GameScene.Build(true); });
+		RegisterScenes();
 		Application.LoadLevel(Levels.MENU);
 		EngineHost.Frame();
 
@@ -37,6 +35,13 @@ public static class Program {
 			Application.Quit();
 		}
 		return 0;
+	}
+
+	/// A builder for each scene of Levels; each builds the managers first, unless a scene did before.
+	public static void RegisterScenes() {
+		EngineHost.RegisterScene(Levels.MENU, () => { Managers.BuildOnce(); MenuScene.Build(); });
+		EngineHost.RegisterScene(Levels.GAME, () => { Managers.BuildOnce(); GameScene.Build(false); });
+		EngineHost.RegisterScene(Levels.ZEN, () => { Managers.BuildOnce(); GameScene.Build(true); });
 	}
 
 	static void Run(string line) {

@@ -93,7 +93,7 @@ public class GameServiceManager : SbAbstractManager {
 		return GameServices.ShowLeaderboards();
 	}
 
-	public bool UnlockAchievement(string achievementId, float unusedOnAndroid = 0)
+	public bool UnlockAchievement(string achievementId, float unusedOnAndroid = 100)
     {
 		return GameServices.UnlockAchievement(achievementId, unusedOnAndroid);
 	}

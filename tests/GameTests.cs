@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
+using static HostRun;
 
 public class GameTests {
 
@@ -179,26 +180,6 @@ public class GameTests {
 			script.Append("touch moved " + points[i] + " " + points[i + 1] + "\n");
 		}
 		return script.Append("touch ended " + points[points.Length - 2] + " " + points[points.Length - 1] + "\n").ToString();
-	}
-
-	/// The screens that `show` printed, in order.
-	static string[] Screens(string output) {
-		return output.Split("== screen ==").Skip(1).Select(s => s.Substring(0, s.IndexOf("== end =="))).ToArray();
-	}
-
-	/// The text of the TextMesh object name on a screen, or null when it is not shown.
-	static string Text(string screen, string name) {
-		Match match = Regex.Match(screen, "text " + Regex.Escape(name) + " \"(.*)\" at");
-		return match.Success ? match.Groups[1].Value : null;
-	}
-
-	/// What the game printed after the script line command, up to the next line.
-	static string After(string output, string command) {
-		int start = output.IndexOf("> " + command + "\n");
-		Assert.True(start >= 0, "no line " + command);
-		start += command.Length + 3;
-		int end = output.IndexOf("\n> ", start);
-		return end < 0 ? output.Substring(start) : output.Substring(start, end - start);
 	}
 
 	static int Count(string text, string part) {

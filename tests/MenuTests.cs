@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using Xunit;
+using static HostRun;
 
 public class MenuTests {
 
@@ -164,26 +165,5 @@ public class MenuTests {
 		SaveGame.Instance().Set(state);
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", before);
 		return folder;
-	}
-
-	/// What the game printed after the nth echo of a command, up to the next command.
-	static string After(string output, string command, int nth = 1) {
-		int at = -1;
-		for (int i = 0; i < nth; i++) {
-			at = output.IndexOf("> " + command + "\n", at + 1, StringComparison.Ordinal);
-			Assert.True(at >= 0, "no " + command + " in:\n" + output);
-		}
-		int start = at + command.Length + 3;
-		int end = output.IndexOf("\n> ", start - 1, StringComparison.Ordinal);
-		return end < 0 ? output.Substring(start) : output.Substring(start, end + 1 - start);
-	}
-
-	static string[] Screens(string output) {
-		string[] parts = output.Split("== screen ==\n");
-		var screens = new string[parts.Length - 1];
-		for (int i = 1; i < parts.Length; i++) {
-			screens[i - 1] = parts[i].Substring(0, parts[i].IndexOf("== end ==", StringComparison.Ordinal));
-		}
-		return screens;
 	}
 }
