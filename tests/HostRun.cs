@@ -50,6 +50,13 @@ public static class HostRun {
 		}
 	}
 
+	/// Runs frames of the engine stand-in in this process.
+	public static void Frames(int count) {
+		for (int i = 0; i < count; i++) {
+			UnityEngine.EngineHost.Frame();
+		}
+	}
+
 	/// The screens that `show` printed, in order.
 	public static string[] Screens(string output) {
 		return output.Split("== screen ==\n").Skip(1).Select(s => s.Substring(0, s.IndexOf("== end ==", StringComparison.Ordinal))).ToArray();

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static HostRun;
 using Random = UnityEngine.Random;
 using Service = SettingsManager.GameService;
 using Market = SettingsManager.Market;
@@ -381,12 +382,6 @@ public class SceneComponentTests : IDisposable {
 		Assert.Single(anchors);
 		Near(new Vector3(1, 1, -10), anchors[0].position); // one unit along the camera's view
 		Assert.NotNull(anchors[0].Find("Touchlet"));
-	}
-
-	static void Frames(int count) {
-		for (int i = 0; i < count; i++) {
-			EngineHost.Frame();
-		}
 	}
 
 	// Builds objects as a loading scene does: all awake together, Start on the next frame.

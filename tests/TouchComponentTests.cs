@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static HostRun;
 
 public class TouchComponentTests : IDisposable {
 	readonly List<string> activated = new List<string>();
@@ -97,11 +98,6 @@ public class TouchComponentTests : IDisposable {
 	static void Tap(Vector2 at) {
 		Touch(TouchPhase.Began, at);
 		Touch(TouchPhase.Ended, at);
-	}
-
-	static void Frames(int count) {
-		for (int i = 0; i < count; i++)
-			EngineHost.Frame();
 	}
 
 	static void Near(float expected, float actual) { Assert.True(Math.Abs(expected - actual) < 1e-3f, expected + " expected, was " + actual); }
