@@ -16,19 +16,20 @@ public static class Program {
 		Screen.height = 720;
 		RegisterScenes();
 		Application.LoadLevel(Levels.MENU);
-		EngineHost.Frame();
+		EngineHost.Frame(); // loads the menu
+		EngineHost.Frame(); // the menu's first frame: its Start calls
 
 		TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
 		string line;
 		while (!EngineHost.HasQuit && (line = input.ReadLine()) != null) {
-			int comment = line.IndexOf('#');
-			if (comment >= 0) {
-				line = line.Substring(0, comment);
-			}
 			line = line.Trim();
-			if (line.Length > 0) {
+			if (line.Length > 0 && line[0] != '#') {
 				Console.WriteLine("> " + line);
-				Run(line);
+				try {
+					Run(line);
+				} catch (Exception e) when (e is FormatException || e is OverflowException || e is ArgumentException || e is IndexOutOfRangeException) {
+					Console.WriteLine("could not run " + line + ": " + e.Message);
+				}
 			}
 		}
 		if (!EngineHost.HasQuit) {

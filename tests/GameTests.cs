@@ -11,8 +11,8 @@ public class GameTests {
 
 	// seed 1: the intro, the tutorial's hint, then the first item, an anchor with one touchlet
 	static readonly string Opening = "seed 1\ntap start\nwait 14.6333\n" + Tap(391, 560);
-	// seed 3: the first item is a movelet, the next one comes 1.9 seconds after it
-	static readonly string Seed3Opening = "seed 3\ntap start\nwait 11.5333\n" + Swipe(1032, 122, 846, 89) + "wait 1.9\n";
+	// seed 170: the first item is a movelet, the next one comes 2.9667 seconds after it
+	static readonly string Seed170Opening = "seed 170\ntap start\nwait 11.5333\n" + Swipe(561, 249, 411, 129, 534, 50) + "wait 2.9667\n";
 
 	[Fact]
 	public void AGameStartsWithTheIntroAnEnemyAndTheMainMusic() {
@@ -29,12 +29,12 @@ public class GameTests {
 
 	[Fact]
 	public void TappingEveryTouchletScoresRaisesTheMultiplierAndDamagesTheEnemyAndATapBesideMisses() {
-		string output = Play("seed 4\ntap start\nwait 14.6333\n" + Tap(754, 168, 887, 74) + "wait 4.8667\n" + Tap(463, 294)
-			+ Tap(463, 444, 686, 504, 545, 585) + "wait 2.7333\n" + Swipe(446, 413, 500, 222) + "wait 3.4667\n" + Tap(797, 332)
-			+ "wait 3.4333\n" + Tap(704, 412) + "show\nwait 1.5\nshow\n");
-		Assert.Equal("[sound] game_touchlet_hit", After(output, "touch began 754 168").Trim()); // one of two: no damage yet
-		Assert.Contains("[sound] game_enemy_damage_f", After(output, "touch began 887 74"));
-		Assert.Equal("[sound] game_touchlet_miss", After(output, "touch began 463 294").Trim());
+		string output = Play("seed 80\ntap start\nwait 14.5333\n" + Tap(459, 473, 547, 260) + "wait 1.8667\n" + Tap(550, 150)
+			+ Swipe(430, 54, 595, 145) + "wait 4.8333\n" + Tap(393, 317) + "wait 5.1333\n" + Tap(714, 391, 942, 424, 845, 294)
+			+ "wait 4.1\n" + Tap(525, 391, 630, 515) + "show\nwait 1.5\nshow\n");
+		Assert.Equal("[sound] game_touchlet_hit", After(output, "touch began 459 473").Trim()); // one of two: no damage yet
+		Assert.Contains("[sound] game_enemy_damage_f", After(output, "touch began 547 260"));
+		Assert.Equal("[sound] game_touchlet_miss", After(output, "touch began 550 150").Trim());
 		string[] screens = Screens(output);
 		Assert.True(int.Parse(Text(screens[0], "ItemScore(Clone)")) > 0); // the fifth success's score
 		Assert.Equal("x2", Text(screens[0], "MultiplierChangedText"));
@@ -46,40 +46,39 @@ public class GameTests {
 
 	[Fact]
 	public void AMoveletScoresAlongItsLineAndFailsWhenTheFingerLeavesItOrLifts() {
-		string output = Play(Seed3Opening + Swipe(931, 277, 1064, 140, 1139, 361) + "show\nwait 1.8667\n"
-			+ Swipe(942, 110, 742, 110) + "wait 2.9\n" + Tap(481, 443) + "wait 1\n");
-		Assert.Contains("[sound] game_touchlet_slide", After(output, "touch began 931 277"));
-		Assert.Contains("[sound] game_enemy_damage_m", After(output, "touch moved 1139 361"));
+		string output = Play(Seed170Opening + Swipe(716, 297, 837, 179) + "show\nwait 1.3\n" + Swipe(534, 435, 494, 631)
+			+ "wait 4.1\n" + Tap(482, 430) + "wait 4.2333\n" + Tap(896, 457) + "wait 2.2333\n" + Tap(727, 405) + "wait 1\n");
+		Assert.Contains("[sound] game_touchlet_slide", After(output, "touch began 716 297"));
+		Assert.Contains("[sound] game_enemy_damage_m", After(output, "touch moved 837 179"));
 		Assert.True(int.Parse(Text(Screens(output)[0], "ItemScore(Clone)")) > 0);
-		string left = After(output, "touch moved 742 110");
+		string left = After(output, "touch moved 494 631");
 		Assert.Contains("too far away!", left);
 		Assert.Contains("[sound] game_touchlet_death", left);
-		string lifted = After(output, "touch ended 481 443");
+		string lifted = After(output, "touch ended 727 405");
 		Assert.Contains("other touch phaseEnded", lifted);
 		Assert.Contains("[sound] game_touchlet_death", lifted);
 	}
 
 	[Fact]
 	public void AFailureMakesThePlayerVulnerableASuccessSavesHimAndASecondFailureCostsALife() {
-		string output = Play(Seed3Opening + Tap(931, 277) + "wait 0.1\nshow\nwait 2.8333\n"
-			+ Swipe(942, 110, 1077, 168, 1033, 348) + "wait 0.1\nshow\nwait 19.7667\nshow\n");
+		string output = Play(Seed170Opening + Tap(716, 297) + "wait 0.1\nshow\nwait 1.9333\n"
+			+ Swipe(534, 435, 566, 280) + "wait 0.1\nshow\nwait 11.7\nshow\n");
 		string[] screens = Screens(output);
-		Assert.Contains("[sound] game_player_pain_", After(output, "touch ended 931 277"));
+		Assert.Contains("[sound] game_player_pain_", After(output, "touch ended 716 297"));
 		Assert.Equal("Danger!", Text(screens[0], "DangerSymbol(Clone)"));
-		Assert.Contains("[sound] game_player_vulnerable_defended", After(output, "touch moved 1033 348"));
+		Assert.Contains("[sound] game_player_vulnerable_defended", After(output, "touch moved 566 280"));
 		Assert.Equal("Saved!", Text(screens[1], "SavedSymbol(Clone)"));
 		Assert.Null(Text(screens[1], "DangerSymbol(Clone)"));
 		Assert.Equal("3", Text(screens[1], "HeartCount"));
-		Assert.Equal("2", Text(screens[2], "HeartCount")); // two anchors let pass
+		Assert.Equal("2", Text(screens[2], "HeartCount")); // two items let pass
 	}
 
 	[Fact]
 	public void EnemiesDieOneAfterAnotherAndAWaveShowsItsRatingBeforePlayGoesOn() {
-		string output = Play(Opening + "wait 2.9333\n" + Swipe(865, 274, 888, 118, 711, 168) + "wait 4.2333\n"
-			+ Tap(729, 319, 601, 419, 629, 191) + "wait 2.8\n" + Tap(490, 263, 370, 373) + "wait 2.8667\n" + Tap(571, 271, 667, 403)
-			+ "wait 2.1\n" + Swipe(1108, 202, 1043, 46) + "wait 1.0333\n" + Swipe(770, 242, 822, 79) + "wait 2.7667\n"
-			+ Tap(735, 275, 941, 377) + "wait 2\n" + Swipe(820, 455, 941, 315, 1135, 421) + "wait 0.9333\n"
-			+ Swipe(230, 196, 322, 74) + "wait 1.2\nshow\nwait 6\n");
+		string output = Play(Opening + "wait 2.9333\n" + Swipe(1111, 508, 1171, 308, 928, 335) + "wait 4.1667\n"
+			+ Tap(605, 288, 761, 241) + "wait 2.8667\n" + Tap(966, 393, 850, 508) + "wait 2.1667\n" + Swipe(706, 303, 816, 185, 607, 96)
+			+ "wait 1\n" + Swipe(257, 90, 402, 79, 310, 278) + "wait 3.6333\n" + Tap(877, 343) + "wait 1\n"
+			+ Swipe(371, 519, 504, 327, 275, 261) + "wait 0.9333\n" + Swipe(856, 54, 665, 145) + "wait 1.2\nshow\nwait 6\n");
 		Assert.Equal(5, Count(output, "[sound] game_enemy_heart_explode"));
 		Assert.Equal(6, Count(output, "[sound] game_player_newenemy")); // the first and one after each death
 		Assert.Contains("[sound] game_player_death_", After(output, "touch began 391 560"));
@@ -87,7 +86,7 @@ public class GameTests {
 		Assert.Equal("5", Text(screen, "KillCount"));
 		Assert.Equal("Wave 1", Text(screen, "WaveNumber"));
 		Assert.Contains(Text(screen, "WaveRatingName"), new[] { "Poor", "Okay", "Good", "Great", "Excellent", "Perfect" });
-		Assert.Contains("[sound] game_wave_rating", After(output, "touch moved 322 74"));
+		Assert.Contains("[sound] game_wave_rating", After(output, "touch moved 665 145"));
 		Assert.Contains("[sound] game_touchlet_activate", After(output, "wait 6"));
 	}
 

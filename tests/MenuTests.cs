@@ -96,7 +96,7 @@ public class MenuTests {
 		string output = Play("show\ntap toggleMusic\nwait 1\ntap toggleMusic\ntap toggleSound\ntap help\ntap closeHelp\n"
 			+ "tap toggleSound\ntap credits\ntap closeCredits\ntap toggleHandedness\ntap modeNext\nshow\ntap modePrev\nshow\n");
 		string[] screens = Screens(output);
-		Assert.Contains("[sound] music_menu_loop", After(output, "wait 0.1"));
+		Assert.Contains("[sound] music_menu_loop", output.Split("> show")[0]); // before the first command
 		Assert.Equal("[sound] menu_tap_accept", After(output, "tap toggleMusic").Trim()); // off: the music stopped
 		Assert.Contains("[sound] music_menu_loop", After(output, "tap toggleMusic", 2)); // on: it starts again
 		Assert.DoesNotContain("[sound]", After(output, "tap help") + After(output, "tap closeHelp")); // sound off: no effects
@@ -150,9 +150,8 @@ public class MenuTests {
 		Assert.Contains("[alert] Spiel verlassen", saved);
 	}
 
-	/// Plays the script once the menu has started.
 	static string Play(string script, string folder = null, string device = English) {
-		return HostRun.Play("wait 0.1\n" + script, folder, device);
+		return HostRun.Play(script, folder, device);
 	}
 
 	/// A data folder whose save file holds the state that fill gives, as an earlier run would leave it.

@@ -156,7 +156,7 @@ public class ServicesTests : IDisposable {
 	}
 
 	static string Play(string script, IDictionary<string, string> environment = null) {
-		string output = HostRun.Play("wait 0.1\n" + script, null, "en_US.UTF-8", environment);
+		string output = HostRun.Play(script, null, "en_US.UTF-8", environment);
 		Assert.DoesNotContain("[error]", output);
 		return output;
 	}
