@@ -9,7 +9,7 @@ public static class GameScene {
 
 	public static void Build(bool zenMode) {
 		// cameras: the main one turns from enemy to enemy, the HUD one sees the HUD and the items; it
-		// stays unturned at the origin, as Movelet maps touches with InverseTransformDirection
+		// stays unturned at the origin
 		GameObject main = Obj("Main Camera", null, new Vector3(0, 1.6f, 0));
 		main.tag = "MainCamera";
 		Camera mainCamera = main.AddComponent<Camera>();

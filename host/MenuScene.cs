@@ -93,7 +93,8 @@ public static class MenuScene {
 		GameObject slider = Node("statsSlider", stats, 4.5f, 1f, 0.5f, 8f, 4f);
 		Paint(slider, new Color(0.2f, 0.05f, 0.05f));
 		statController.slider = slider.AddComponent<SlideWithUvStatic>();
-		statController.killKey = Fading(Text("killKey", stats.transform, 2f, 2.2f, "MENU_STATS_LIVES"));
+		// the controller names the kills itself, singular or plural, as it shows the stats
+		statController.killKey = Fading(Text("killKey", stats.transform, 2f, 2.2f, null));
 		statController.scoreKey = Fading(Text("scoreKey", stats.transform, 2f, 1.4f, "MENU_STATS_SCORE"));
 		statController.streakKey = Fading(Text("streakKey", stats.transform, 2f, 0.6f, "MENU_STATS_STREAK"));
 		statController.timeKey = Fading(Text("timeKey", stats.transform, 2f, -0.2f, "MENU_STATS_TIME"));

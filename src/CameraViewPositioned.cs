@@ -13,7 +13,7 @@ public class CameraViewPositioned : MonoBehaviour {
 
 	/// <summary>
 	/// The camera is resolved in order: the assigned field, then a GameObject with the given name,
-	/// then the nearest Camera up the parent chain.
+	/// then the nearest Camera on this object or up the parent chain.
 	/// </summary>
 	private void Awake () {
 
@@ -28,7 +28,7 @@ public class CameraViewPositioned : MonoBehaviour {
 
     // we have no reference camera? get first in parent tree
     if (referenceCamera == null) {
-      Transform currTransf = transform.parent;
+      Transform currTransf = transform;
       Camera foundCamera = null;
       while (foundCamera == null) {
         foundCamera = currTransf.gameObject.GetComponent<Camera>();
@@ -63,10 +63,10 @@ public class CameraViewPositioned : MonoBehaviour {
         break;
     }
     
-    // Only x is replaced; the local y and z are kept.
-    Vector3 localPos = transform.localPosition;
-    localPos.x = pos.x;
-    transform.localPosition = localPos;
+    // Only the world x is replaced; the world y and z are kept.
+    Vector3 worldPos = transform.position;
+    worldPos.x = pos.x;
+    transform.position = worldPos;
 
 	}
 	

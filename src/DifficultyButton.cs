@@ -41,7 +41,10 @@ public class DifficultyButton : ITouchAware {
   /// </summary>
   protected virtual void Start() {
     if (itemsToHighlight.Length == 0) {
-			meshRenderer.Add(GetComponentInChildren<MeshRenderer>());
+			MeshRenderer own = GetComponentInChildren<MeshRenderer>();
+			if (own != null) {
+				meshRenderer.Add(own);
+			}
 		} else {
 			meshRenderer = new List<MeshRenderer>(itemsToHighlight);
 		}

@@ -38,6 +38,10 @@ public class EnemyMove : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
     {
+        //without intensity there is no shake to lerp along
+        if (intensity <= 0.0f)
+            return;
+
         //generate next position and lerp towards it
         if (nextShake <= Time.time && intensity > 0.0f)
         {

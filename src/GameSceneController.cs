@@ -171,7 +171,7 @@ public class GameSceneController : MonoBehaviour
         {
             yield return new WaitForSeconds(baseBeat.GetCurrentBeatTime());
             if (onBeat != null)
-                onBeat(beatCounter, baseBeat.GetCurrentBeatTime());
+                onBeat(beatCounter++, baseBeat.GetCurrentBeatTime());
         }
     }
 
@@ -806,8 +806,8 @@ public class GameSceneController : MonoBehaviour
     {
 	    if (_moveletRect == default(Rect))
 	    {
-	        Vector3 min = hud.transform.InverseTransformDirection(hud.ViewportToWorldPoint(new Vector3(0, 0, hud.nearClipPlane)));
-	        Vector3 max = hud.transform.InverseTransformDirection(hud.ViewportToWorldPoint(new Vector3(1, 1, hud.nearClipPlane)));
+	        Vector3 min = hud.transform.InverseTransformPoint(hud.ViewportToWorldPoint(new Vector3(0, 0, hud.nearClipPlane)));
+	        Vector3 max = hud.transform.InverseTransformPoint(hud.ViewportToWorldPoint(new Vector3(1, 1, hud.nearClipPlane)));
 
 	        min += new Vector3(padding.left, padding.bottom, 0);
 	        max -= new Vector3(padding.right, padding.top, 0);

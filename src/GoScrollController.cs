@@ -103,7 +103,7 @@ public class GoScrollController : ITouchAware {
 			target.StopScroll();
 
 			lastPosition = position;
-			touchStartTargetPosition = targetTransform.position;
+			touchStartTargetPosition = targetTransform.localPosition;
 			pressed = true;
 		
 		} else if(scrollActive  && phase == TouchPhase.Moved && pressed ) {

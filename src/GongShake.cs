@@ -4,17 +4,19 @@ using System.Collections;
 public class GongShake : MonoBehaviour {
 
 	private Vector3 startPosition;
-	float startSize;
+	Vector3 startSize;
 
 	float intensity = 0.02f;
 	float decay = 0.00025f;
 	// Use this for initialization
 	void Start () {
 		startPosition = transform.position;
+		startSize = transform.localScale;
 	}
 
 	IEnumerator DoShake() {
 		transform.localScale = transform.localScale * 0.97f;
+		float intensity = this.intensity;
 		while(intensity > 0.0f) {
 
 			transform.position = startPosition + (Random.insideUnitSphere * intensity );
@@ -23,6 +25,7 @@ public class GongShake : MonoBehaviour {
 		}
 		
 		transform.position = startPosition;
+		transform.localScale = startSize;
 	}
 
 	public void Shake() {

@@ -55,6 +55,7 @@ public class HUDMultiplierChanged : MonoBehaviour
 
         currentMultiplier = multiplier;
         StopAllCoroutines();
+        transform.position = startPosition;
         multiplierMesh.text = "x" + multiplier;
         gameObject.SetActive(true);
         scaleInOut.StartScaleIn();

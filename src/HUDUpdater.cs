@@ -47,6 +47,7 @@ public class HUDUpdater : MonoBehaviour
         GameSceneController.onLivesChanged -= OnLivesChanged;
         PointManager.onPointsChange -= OnPointsChanged;
         GameSceneController.onBeat -= OnBeat;
+        GameSceneController.onVulnerableStateChanged -= OnVulnerableStateChanged;
         GameSceneController.onEnemiesKilledChanged -= OnEnemyDeath;
 
         DataTransfer.Set("levelTime", timer);
@@ -130,8 +131,8 @@ public class HUDUpdater : MonoBehaviour
         {
             return;
         }
-        StopAllCoroutines();
-        StartCoroutine(BeatHeart(beatDuration));
+        StopCoroutine("BeatHeart");
+        StartCoroutine("BeatHeart", beatDuration);
         SoundManager.PlaySfx("game_player_heartbeat");
     }
 

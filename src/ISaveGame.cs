@@ -82,12 +82,12 @@ public abstract class ISaveGame {
 	}
 	
 	protected void Decrypt() {
-		if(!encrypt && _encrypted[0] == '{') {
+		if(!encrypt && _encrypted.StartsWith("{")) {
 			_decrypted = _encrypted;
 			return;
 		}
 		
-		if(_encrypted[0] == '{' && acceptUnencryptedLoad) {
+		if(_encrypted.StartsWith("{") && acceptUnencryptedLoad) {
 			_decrypted = _encrypted;
 			return;
 		}
@@ -107,7 +107,14 @@ public abstract class ISaveGame {
 		}
 		
 		Rfc2898DeriveBytes pdb = new Rfc2898DeriveBytes(password, salt);
-		byte[] decryptedData = Decrypt(cipherBytes, pdb.GetBytes(32), pdb.GetBytes(16));
+		byte[] decryptedData;
+		try {
+			decryptedData = Decrypt(cipherBytes, pdb.GetBytes(32), pdb.GetBytes(16));
+		} catch (CryptographicException e) {
+			Debug.LogWarning("Cryptographic Exception: "+e.Message);
+			_decrypted = "{}";
+			return;
+		}
 		_decrypted = Encoding.Unicode.GetString(decryptedData);
 	}
 	protected static byte[] Decrypt(byte[] cipherData, byte[] Key, byte[] IV)
@@ -135,9 +142,7 @@ public abstract class ISaveGame {
 		
 		string fileName = GetSavefileName();
 		try {
-			var sw = new StreamWriter(fileName);
-			sw.Write(encrypted);
-			sw.Close();
+			File.WriteAllText(fileName, encrypted);
 			Debug.Log("saved savegame to "+fileName);
 		} catch (IOException e) {
 			Debug.LogError("IO Exception occured while trying to save savegame:\n"+e.Message);
@@ -153,9 +158,7 @@ public abstract class ISaveGame {
 		}
 		
 		try {
-			StreamReader sr = new StreamReader(fileName);
-			encrypted = sr.ReadToEnd();
-			sr.Close();
+			encrypted = File.ReadAllText(fileName);
 		} catch (IOException e) {
 			Debug.LogError("IO Exception occured while trying to load a savegame:\n"+e.Message);
 			return false;

@@ -29,8 +29,8 @@ public class IntroDrift : MonoBehaviour {
 			
 			time += Time.deltaTime;
 			
-			// The step scales with elapsed time, so the object speeds up as it drifts.
-			float newX = transform.localPosition.x + time * Time.timeScale * driftXPerMilisec / 1000;
+			// The step scales with the frame's time, so the drift is the same at any frame rate.
+			float newX = transform.localPosition.x + Time.deltaTime * Time.timeScale * driftXPerMilisec / 1000;
 			transform.localPosition = new Vector3(newX, originalPos.y, originalPos.z);
 		}
 		

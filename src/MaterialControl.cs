@@ -42,7 +42,7 @@ public class MaterialControl : MonoBehaviour
 			
 			// boneScaleOld is already updated, so an out-of-range index warns once and stays
 			// silent until the index changes again.
-			if(boneScaleActual >= materialList.Length) {
+			if(boneScaleActual < 0 || boneScaleActual >= materialList.Length) {
 				Debug.LogWarning("TextureControl Bone changed to Texture" + boneScaleActual + " which does not exist");
 				return;
 			}

@@ -220,7 +220,7 @@ public class Movelet : MonoBehaviour, ITouchEverywhere
             if (touch.phase == TouchPhase.Began)
             {
                 Vector2 moveletPosition = positions[0];
-                Vector2 touchPosition = (Vector2)transform.parent.InverseTransformDirection(touch.camWorldPosition);
+                Vector2 touchPosition = (Vector2)transform.parent.InverseTransformPoint(touch.camWorldPosition);
 
                 // Get the distance from click to moveLet
                 float distance = Vector2.Distance(moveletPosition, touchPosition);
@@ -246,7 +246,7 @@ public class Movelet : MonoBehaviour, ITouchEverywhere
             //cheack if touch is still active and update position
             if (touch.phase == TouchPhase.Moved || touch.phase == TouchPhase.Stationary || touch.phase == TouchPhase.Began)
             {
-                Vector2 touchPosition = (Vector2)transform.parent.InverseTransformDirection(touch.camWorldPosition);
+                Vector2 touchPosition = (Vector2)transform.parent.InverseTransformPoint(touch.camWorldPosition);
                 UpdatePosition(touchPosition);
 
                 ValidateMover();

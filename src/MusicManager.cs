@@ -111,6 +111,7 @@ public class MusicManager : SbAbstractManager {
 	
 	private void StopTrack () {
 		StopAllCoroutines();
+		nextTrack = string.Empty;
 		StartCoroutine(FadeOutTrack());
 	}
 	#endregion
@@ -130,7 +131,7 @@ public class MusicManager : SbAbstractManager {
 		audioSourceMusic.volume = startValue;
 		audioSourceMusic.Play();
 		
-		while (audioSourceMusic.volume < music.volume) {
+		while (audioSourceMusic.volume < Mathf.Min(music.volume, 1f)) {
 			yield return null;
 			time += Time.deltaTime;
 			audioSourceMusic.volume = easing.EaseWithEnd(music.fadeInEase, time, startValue, music.volume, music.fadeInTime);

@@ -104,8 +104,8 @@ public class PointManager : SbAbstractManager {
 			max = pointSettings.maxPoints;
 		}
 		
-		int boostedMin = min * comboMultiplier;
-		int boostedMax = max * comboMultiplier;
+		int boostedMin = (min + min * currentWave.waveNumber) / 2 * comboMultiplier;
+		int boostedMax = (max + max * currentWave.waveNumber) / 2 * comboMultiplier;
 		
 		currentWave.AddPoints(boostedMin, boostedMax, reached);
 		float relativeRating = (reached - boostedMin) * 1f / (boostedMax - boostedMin);

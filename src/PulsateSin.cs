@@ -10,6 +10,7 @@ public class PulsateSin : MonoBehaviour
 	public float pulseFrequency = 4;
 	public float pulseMagnitude = 0.1f;
 	private Vector3 startScale;
+	private bool pulsing;
 
     public float pulseOffset = 0;
 
@@ -17,13 +18,19 @@ public class PulsateSin : MonoBehaviour
 
     public void Activate()
     {
-        startScale = transform.localScale;
+        if (!pulsing)
+        {
+            startScale = transform.localScale;
+        }
+        pulsing = true;
+        StopAllCoroutines();
         StartCoroutine( Pulsate());
     }
 
     public void Deactivate()
     {
         StopAllCoroutines();
+        pulsing = false;
         transform.localScale = startScale;
     }
 

@@ -58,22 +58,10 @@ public class StatController : MonoBehaviour
 		int highestComboChain = pointManager.GetHighComboChain();
 
 		// Update playerStateManager and show stats
-		if( playerStateManager.SetMaxEnemies(enemiesKilled) != 1 )
-        {
-            killNewRecord.SetActive(false);
-        }
-        if( playerStateManager.SetMaxScore(points) != 1 )
-        {
-            scoreNewRecord.SetActive(false);
-        }
-        if( playerStateManager.SetMaxStreak(highestComboChain) != 1 )
-        {
-            streakNewRecord.SetActive(false);
-        }
-        if( playerStateManager.SetMaxTime( (int)levelTime ) != 1 )
-        {
-            timeNewRecord.SetActive(false);
-        }
+		killNewRecord.SetActive( playerStateManager.SetMaxEnemies(enemiesKilled) == 1 );
+        scoreNewRecord.SetActive( playerStateManager.SetMaxScore(points) == 1 );
+        streakNewRecord.SetActive( playerStateManager.SetMaxStreak(highestComboChain) == 1 );
+        timeNewRecord.SetActive( playerStateManager.SetMaxTime( (int)levelTime ) == 1 );
 
         achievementManager.Unlock("firstgame");
 
@@ -93,6 +81,10 @@ public class StatController : MonoBehaviour
         if(enemiesKilled == 1)
         {
             killKey.text = Localizer.Get("MENU_STATS_LIVES_SINGULAR");
+        }
+        else
+        {
+            killKey.text = Localizer.Get("MENU_STATS_LIVES");
         }
 		
         scoreDisplay.text = points.ToString("N0");

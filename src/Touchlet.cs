@@ -81,6 +81,7 @@ public class Touchlet : ITouchAware {
 
         initialHit = false;
         currentState = State.Inactive;
+        renderer.enabled = true;
 	}
 
 	public void DeInit() {

@@ -70,6 +70,8 @@ public class TouchletAnchor : MonoBehaviour {
 
 	private float random {
 		get {
+			if (randoms.Count == 0)
+				Seed(0);
 			int lastIndex = randoms.Count - 1;
 			float random = randoms[lastIndex];
 			randoms.RemoveAt(lastIndex);
@@ -257,6 +259,7 @@ public class TouchletAnchor : MonoBehaviour {
 	}
 	
 	void PipeFail() {
+		touchletsFailed++;
 		EndAnchor(false);
 	}
 	void AnchorSuccess() {

@@ -91,6 +91,10 @@ public class RulesTests : IDisposable {
 		Assert.True(state.firstPlay && state.rightHanded);
 		File.WriteAllText(file, "not a save!");
 		Assert.True(SaveGame.Instance().Get().firstPlay);
+		foreach (string text in new[] { "", "AAAA" }) { // empty, and base64 that is no cipher of the save
+			File.WriteAllText(file, text);
+			Assert.True(SaveGame.Instance().Get().firstPlay);
+		}
 		new BrokenSave().Set(new PlayerState()); // encrypted, but not JSON inside
 		state = SaveGame.Instance().Get();
 		Assert.True(state.firstPlay);
@@ -151,11 +155,13 @@ public class RulesTests : IDisposable {
 			points.GetAndAddPointsForRegisteredTouchletAnchor(); // 17 of 4..20: 0.81
 			Assert.Equal((23, 17, PointManager.Rating.Great), seen.Last());
 			Assert.Equal(PointManager.Rating.Great, points.GetCurrentWaveRating()); // the wave so far, 23 of 6..30: 0.71
-			points.ResetWave();
-			points.GetAndAddPointsForMovelet(1f, 1f, 1); // the least, 2, is 3 in wave 2: 0.125
-			Assert.Equal((26, 3, PointManager.Rating.Poor), seen.Last());
-			Assert.Equal(PointManager.Rating.Poor, points.GetCurrentWaveRating());
-			Assert.Equal(PointManager.Rating.Okay, points.GetLevelRating()); // the waves' mean: 0.42
+			points.ResetWave(); // wave 2 raises the least and the most as it raises the points
+			points.GetAndAddPointsForMovelet(1f, 0.595f, 1); // 6 is 9 in wave 2, of 3..15: 0.5
+			Assert.Equal((32, 9, PointManager.Rating.Good), seen.Last());
+			points.GetAndAddPointsForMovelet(1f, 1f, 1); // the least, 2, is 3 in wave 2: 0
+			Assert.Equal((35, 3, PointManager.Rating.Poor), seen.Last());
+			Assert.Equal(PointManager.Rating.Poor, points.GetCurrentWaveRating()); // 12 of 6..30: 0.25
+			Assert.Equal(PointManager.Rating.Okay, points.GetLevelRating()); // the waves' mean: 0.48
 		} finally {
 			PointManager.onPointsChange -= onChange;
 		}

@@ -233,7 +233,9 @@ public class SceneComponentTests : IDisposable {
 			return go.transform.localPosition;
 		}
 		Near(new Vector3(-edge - 2, 2, 3), Placed(null, CameraViewPositioned.Position.left, "Hud Camera"));
-		Near(new Vector3(edge + 2, 2, 3), Placed(Child(hud.transform, "enemies"), CameraViewPositioned.Position.right, "Missing Camera"));
+		Transform enemies = Child(hud.transform, "enemies");
+		enemies.localPosition = new Vector3(4, 0, 0); // the edge is in the world, the place in its parent
+		Near(new Vector3(edge + 2 - 4, 2, 3), Placed(enemies, CameraViewPositioned.Position.right, "Missing Camera"));
 		Near(new Vector3(1, 2, 3), Placed(new GameObject("loose").transform, CameraViewPositioned.Position.right, ""));
 		Assert.Contains("Could not position GameObject enemy to camera", Lines("[warning]"));
 	}
@@ -259,7 +261,7 @@ public class SceneComponentTests : IDisposable {
 	}
 
 	[Fact]
-	public void AnIntroImageWaitsThenDriftsFasterAndFasterAndDisappears() {
+	public void AnIntroImageWaitsThenDriftsAtAnEvenPaceAndDisappears() {
 		var image = new GameObject("MasterImage");
 		image.transform.localPosition = new Vector3(1, 2, 3);
 		var drift = image.AddComponent<IntroDrift>();
@@ -277,8 +279,7 @@ public class SceneComponentTests : IDisposable {
 		Assert.False(image.activeSelf);
 		steps.RemoveAll(s => s == 0);
 		Assert.InRange(steps.Count, 30, 31); // a second of frames
-		Assert.InRange(steps[0], 0.0009f, 0.0011f); // 30 per millisecond times the first frame's time
-		Assert.All(steps.Skip(1).Zip(steps), pair => Assert.True(pair.First > pair.Second));
+		Assert.All(steps, step => Assert.InRange(step, 0.0009f, 0.0011f)); // 30 per millisecond times each frame's time
 	}
 
 	[Fact]
@@ -303,6 +304,12 @@ public class SceneComponentTests : IDisposable {
 		sizes = Sizes(glow.transform, 48);
 		Assert.InRange(sizes.Min(), 1f, 1.01f);
 		Assert.InRange(sizes.Max(), 1.19f, 1.2f);
+		glow.SetActive(false); // mid-pulse: enabled again, it pulses around the same scale
+		glow.SetActive(true);
+		sizes = Sizes(glow.transform, 48);
+		Assert.InRange(sizes.Max(), 1.19f, 1.2f);
+		shifted.Deactivate();
+		Near(Vector3.one, glow.transform.localScale);
 	}
 
 	[Fact]
@@ -382,6 +389,99 @@ public class SceneComponentTests : IDisposable {
 		Assert.Single(anchors);
 		Near(new Vector3(1, 1, -10), anchors[0].position); // one unit along the camera's view
 		Assert.NotNull(anchors[0].Find("Touchlet"));
+	}
+
+	[Fact]
+	public void AnEnemyShakesAroundItsPlaceOnXAndYAndOneWithoutIntensityStandsStill() {
+		var shaking = new GameObject("enemy");
+		shaking.transform.position = new Vector3(1, 2, 3);
+		shaking.AddComponent<EnemyMove>().intensity = 2;
+		var still = new GameObject("calm enemy");
+		still.transform.position = new Vector3(1, 2, 3);
+		still.AddComponent<EnemyMove>().intensity = 0;
+		var places = new List<Vector3>();
+		for (int i = 0; i < 60; i++) {
+			EngineHost.Frame();
+			places.Add(shaking.transform.position);
+			Near(new Vector3(1, 2, 3), still.transform.position);
+		}
+		Assert.All(places, p => Assert.True((p - new Vector3(1, 2, 3)).magnitude <= 0.2f && p.z == 3));
+		Assert.True(places.Distinct().Count() > 30);
+	}
+
+	[Fact]
+	public void TheGongShakesEachTimeItIsStruckAndSettlesBackInPlace() {
+		var gong = new GameObject("gong");
+		gong.transform.position = new Vector3(1, 2, 3);
+		GongShake shake = gong.AddComponent<GongShake>();
+		EngineHost.Frame();
+		for (int strike = 0; strike < 2; strike++) {
+			shake.Shake();
+			EngineHost.Frame();
+			Assert.NotEqual(new Vector3(1, 2, 3), gong.transform.position);
+			Frames(90);
+			Near(new Vector3(1, 2, 3), gong.transform.position);
+		}
+	}
+
+	[Fact]
+	public void AReusedTouchletAnchorDrawsItsOwnRandomsAndShowsATouchletHiddenByItsBlink() {
+		TouchletAnchor anchor = null;
+		Load(() => {
+			Managers.BuildOnce();
+			anchor = new GameObject("TouchletAnchor").AddComponent<TouchletAnchor>();
+			anchor.maxNumberOfTouchlets = 1;
+			var effect = new GameObject("effect");
+			effect.SetActive(false);
+			Transform t = Child(anchor.transform, "Touchlet");
+			t.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material();
+			Touchlet touchlet = t.gameObject.AddComponent<Touchlet>();
+			touchlet.hitEffect = touchlet.dieEffect = touchlet.activateEffect = effect;
+			anchor.touchlets.Add(t.gameObject);
+		});
+		TouchItemAmountManager.Get().StartLevel(); // as a game starts
+		anchor.Init(0.5f, true); // never seeded
+		Vector3 place = anchor.transform.localPosition;
+		Assert.InRange(place.x, -3.5f, 3.5f);
+		Assert.InRange(place.y, -3.7f, 1.7f);
+		Renderer shown = anchor.touchlets[0].GetComponent<Renderer>();
+		anchor.Play(false);
+		for (int i = 0; i < 150 && shown.enabled; i++) {
+			EngineHost.Frame();
+		}
+		Assert.False(shown.enabled); // blinking as the anchor goes
+		anchor.DeInit();
+		anchor.Init(0.5f, true);
+		Assert.True(shown.enabled);
+	}
+
+	[Fact]
+	public void TheHudCountsThePointsUpToTheTotalWhileTheHeartBeats() {
+		typeof(SoundManager).GetField("shuttingDown", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false); // set as a SoundManager is destroyed
+		HUDUpdater hud = null;
+		Load(() => {
+			Managers.BuildOnce();
+			hud = new GameObject("HUD").AddComponent<HUDUpdater>();
+			hud.heartBeat = new GameObject("heart");
+			hud.heartBeat.AddComponent<MeshRenderer>().sharedMaterial = new Material();
+			hud.heartBeatBroken = new GameObject("broken heart");
+			hud.heartCount = new GameObject("hearts").AddComponent<TextMesh>();
+			hud.pointsCount = new GameObject("points").AddComponent<TextMesh>();
+			hud.enemyHealthMesh = new GameObject("kills").AddComponent<TextMesh>();
+			hud.timerMesh = new GameObject("timer").AddComponent<TextMesh>();
+		});
+		EngineHost.Frame(); // its Start
+		PointManager points = PointManager.Get();
+		points.ResetLevel();
+		points.ResetWave();
+		hud.OnVulnerableStateChanged(true);
+		points.GetAndAddPointsForMovelet(1f, 0f, 1); // 10, counted up over a second
+		Frames(5);
+		var beat = (Action<int, float>)typeof(GameSceneController).GetField("onBeat", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		beat(0, 0.5f);
+		Assert.Contains("[sound] game_player_heartbeat", console.ToString());
+		Frames(40);
+		Assert.Equal(points.GetPoints().ToString("N0"), hud.pointsCount.text);
 	}
 
 	// Builds objects as a loading scene does: all awake together, Start on the next frame.

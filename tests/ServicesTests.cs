@@ -155,6 +155,21 @@ public class ServicesTests : IDisposable {
 		Assert.Equal("Perfect", Text("WaveRatingName"));
 	}
 
+	[Fact]
+	public void AMoveletIsTracedWhereItIsShownUnderAHudCameraAwayFromTheOrigin() {
+		Start();
+		UnityEngine.Random.seed = 2; // the first item is a movelet
+		Tap("start");
+		for (int i = 0; i < 90 && !GameObject.Find("Hud Camera"); i++) {
+			EngineHost.Frame();
+		}
+		GameObject.Find("Hud Camera").transform.position = new Vector3(3, 2, 0);
+		var player = new Player();
+		Until(player, () => player.parts > 0, 30 * 30);
+		Assert.Equal(1, player.movelets);
+		Until(player, () => GameObject.Find("ItemScore(Clone)"), 30 * 5); // it scored
+	}
+
 	static string Play(string script, IDictionary<string, string> environment = null) {
 		string output = HostRun.Play(script, null, "en_US.UTF-8", environment);
 		Assert.DoesNotContain("[error]", output);
@@ -220,7 +235,7 @@ public class ServicesTests : IDisposable {
 	/// along its lines.
 	class Player {
 		public bool late;
-		public int parts;
+		public int parts, movelets;
 		readonly Queue<(TouchPhase phase, Vector3 at)> touches = new Queue<(TouchPhase, Vector3)>();
 		readonly Dictionary<Touchlet, int> seen = new Dictionary<Touchlet, int>(), due = new Dictionary<Touchlet, int>();
 		int frame;
@@ -242,15 +257,17 @@ public class ServicesTests : IDisposable {
 			foreach (Movelet movelet in hud.GetComponentsInChildren<Movelet>()) {
 				if (movelet.state == Movelet.State.Hitable) {
 					LineRenderer[] lines = hud.GetComponentsInChildren<LineRenderer>();
+					Vector3 hudPlace = hud.transform.position; // the movelet's points are in the HUD camera's space
 					Vector2 point = movelet.GetStartPoint();
-					touches.Enqueue((TouchPhase.Began, point));
+					touches.Enqueue((TouchPhase.Began, hudPlace + (Vector3)point));
 					for (int i = 0; i < 8 && point != (Vector2)movelet.GetEndPoint(); i++) {
 						LineRenderer line = lines.First(l => Vector2.Distance(l.positions[0], point) < 0.01f);
 						point = line.positions[1];
-						touches.Enqueue((TouchPhase.Moved, point));
+						touches.Enqueue((TouchPhase.Moved, hudPlace + (Vector3)point));
 						parts++;
 					}
-					touches.Enqueue((TouchPhase.Ended, point));
+					touches.Enqueue((TouchPhase.Ended, hudPlace + (Vector3)point));
+					movelets++;
 					return;
 				}
 			}

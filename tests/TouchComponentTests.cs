@@ -211,6 +211,8 @@ public class TouchComponentTests : IDisposable {
 		TouchScreen();
 		PagesScene scene = new GameObject("GameController").AddComponent<PagesScene>();
 		GoScrollBehaviour pages = new GameObject("Pages").AddComponent<GoScrollBehaviour>();
+		pages.transform.parent = new GameObject("Menu").transform;
+		pages.transform.parent.position = new Vector3(0f, 3f, 0f); // a menu away from the origin
 		pages.boundMin = new Vector2(-4f, 0f); // three pages, 2 units apart
 		pages.rubberX = true;
 		GoScrollController scroll = new GameObject("ScrollArea").AddComponent<GoScrollController>();

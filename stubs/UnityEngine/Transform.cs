@@ -67,7 +67,7 @@ namespace UnityEngine {
 			return parentTransform == null ? local : parentTransform.TransformPoint(local);
 		}
 
-		Vector3 InverseTransformPoint(Vector3 p) {
+		public Vector3 InverseTransformPoint(Vector3 p) {
 			Vector3 inParent = parentTransform == null ? p : parentTransform.InverseTransformPoint(p);
 			return Divide(Quaternion.Inverse(localRot) * (inParent - localPos), localScl);
 		}
