@@ -18,6 +18,8 @@ public class SceneComponentTests : IDisposable {
 
 	public SceneComponentTests() {
 		EngineHost.Reset();
+		// the sound manager of an earlier test in this process was destroyed as at a quit
+		typeof(SoundManager).GetField("shuttingDown", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		Console.SetOut(console);
 	}
 
@@ -314,8 +316,6 @@ public class SceneComponentTests : IDisposable {
 
 	[Fact]
 	public void PlaySFXPlaysItsSoundAtStartAndStopsItWhenItsObjectIsDestroyed() {
-		// the manager of an earlier test in this process was destroyed as at a quit
-		typeof(SoundManager).GetField("shuttingDown", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		GameObject gong = null;
 		Load(() => {
 			Managers.BuildOnce();
@@ -330,6 +330,19 @@ public class SceneComponentTests : IDisposable {
 		UnityEngine.Object.Destroy(gong);
 		EngineHost.Frame(); // before the clip's half second is over
 		Assert.False(source.isPlaying);
+	}
+
+	[Fact]
+	public void MusicStoppedWhileItFadesOutForAnotherTrackStaysStopped() {
+		Load(Managers.BuildOnce);
+		MusicManager.PlayMusic("music_menu_loop");
+		Frames(40); // faded in
+		MusicManager.PlayMusic("music_main_loop"); // it fades the menu's track out first
+		Frames(5);
+		MusicManager.StopMusic();
+		Frames(60);
+		Assert.DoesNotContain("[sound] music_main_loop", console.ToString());
+		Assert.False(MusicManager.Get().GetComponent<AudioSource>().isPlaying);
 	}
 
 	[Fact]
@@ -457,7 +470,6 @@ public class SceneComponentTests : IDisposable {
 
 	[Fact]
 	public void TheHudCountsThePointsUpToTheTotalWhileTheHeartBeats() {
-		typeof(SoundManager).GetField("shuttingDown", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false); // set as a SoundManager is destroyed
 		HUDUpdater hud = null;
 		Load(() => {
 			Managers.BuildOnce();
