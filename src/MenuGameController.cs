@@ -35,8 +35,6 @@ public class MenuGameController : MonoBehaviour
     public MenuHighscoreScreen highscoreScreen;
     public MenuHelpScreen helpScreen;
 
-	private static Dictionary<string, int> cd;
-
 	void Start () 
     {
         // Button events
@@ -163,7 +161,7 @@ public class MenuGameController : MonoBehaviour
 
                 switch (playerStateManager.gameMode)
                 {
-                    case global::PlayerState.GameMode.Normal:
+                    case PlayerState.GameMode.Normal:
                         DataTransfer.Set("showTutorial", playerStateManager.firstPlay);
                         StartCoroutine(LoadLevel(fadeDuration, "GameScene"));
 
@@ -174,7 +172,7 @@ public class MenuGameController : MonoBehaviour
 						}
                         break;
 
-                    case global::PlayerState.GameMode.Zen:
+                    case PlayerState.GameMode.Zen:
                         StartCoroutine(LoadLevel(fadeDuration, "ZenScene"));
                         break;
 

@@ -14,8 +14,6 @@ public class MenuHelpScreen : MonoBehaviour
 	public GameObject[] tutorialPages;
 	GameObject[] tutorialSteps;
 	
-    private static Dictionary<string,int> ce;
-
 
     void Awake()
 	{

@@ -20,8 +20,6 @@ public class MenuHighscoreScreen : MonoBehaviour
 
     private PlayerStateManager psManager;
 
-    private static Dictionary<string,int> cf;
-
 
     #region Unity Functions
 

@@ -141,7 +141,7 @@ public class Movelet : MonoBehaviour, ITouchEverywhere
 
     #region PoolFunctions
     private static int objCount = 0;
-    private static Dictionary<Movelet, System.Collections.Generic.List<Movelet>> moveletPool = new Dictionary<Movelet, System.Collections.Generic.List<Movelet>>();
+    private static Dictionary<Movelet, List<Movelet>> moveletPool = new Dictionary<Movelet, List<Movelet>>();
 
     public static void ResetPool()
     {
