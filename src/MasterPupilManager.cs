@@ -62,7 +62,7 @@ public class MasterPupilManager : SbAbstractManager {
 		}
 	}
 	
-	public static new MasterPupilManager Get () {
+	public static MasterPupilManager Get () {
 		return SbManagerProvider.Get<MasterPupilManager>();
 	}
 	

@@ -32,7 +32,7 @@ public class MusicManager : SbAbstractManager {
 	private event Action onFadeoutDone;
 	private event Action onFadeinDone;
 	
-	public static new MusicManager Get () {
+	public static MusicManager Get () {
 		return Instance;
 	}
 	

@@ -46,7 +46,7 @@ public class PointManager : SbAbstractManager {
 	private bool[] pointAchievementSent = new bool[3];
 	private List<PointManagerTouchletValues> touchletValues = new List<PointManagerTouchletValues>();
 	
-	public static new PointManager Get () {
+	public static PointManager Get () {
 		PointManager result = SbManagerProvider.Get<PointManager>();
 		result.Init();
 		return result;

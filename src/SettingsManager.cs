@@ -22,7 +22,7 @@ public class SettingsManager : SbAbstractManager {
 	public Market currentMarket;
 	public GameService currentGameService;
 	
-	public static new SettingsManager Get () {
+	public static SettingsManager Get () {
 		return SbManagerProvider.Get<SettingsManager>();
 	}
 	

@@ -70,7 +70,7 @@ public class SoundManager : SbAbstractManager {
 
 	public bool preheatActive = true;
 	
-	public static new SoundManager Get () {
+	public static SoundManager Get () {
 		return SoundManager.Instance;
 	}
 	

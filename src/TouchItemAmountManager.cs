@@ -6,7 +6,7 @@ public class TouchItemAmountManager : AbstractPossibilityBalanceManager
 	public int enemiesPerIncrement = 1;
 
 	public static TouchItemAmountManager Get(){
-		return (TouchItemAmountManager) SbManagerProvider.Get<TouchItemAmountManager>();		
+		return SbManagerProvider.Get<TouchItemAmountManager>();		
 	}
 
 	public void StartLevel(){
