@@ -17,7 +17,7 @@ public abstract class ITouchAware : MonoBehaviour {
 	
 	protected virtual void Awake() {
 		if(this.gameObject.layer == 0) {
-			this.gameObject.layer = 8;
+			this.gameObject.layer = (int)Layers.UI;
 		}
 		if(!this.gameObject.GetComponent<BoxCollider>()) {
 			this.gameObject.AddComponent<BoxCollider>();

@@ -55,7 +55,7 @@ public class InputManager : AbstractInput {
         normalized = false;
 
 		// we add anything on the UI Layer so that menus work out of the box
-		layerMask = (1 << 8);
+		layerMask = (1 << (int)Layers.UI);
         foreach(Layers item in additionalClickLayers) {
 			int mask = 1 << (int)item;
 			layerMask = layerMask | mask;
