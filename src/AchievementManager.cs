@@ -97,10 +97,10 @@ public class AchievementManager : SbAbstractManager {
 				return false;
 			}
 
-			SavedAchievements achievements = Get(id);
-			achievements.increment += increment;
+			SavedAchievements saved = Get(id);
+			saved.increment += increment;
 
-			float percentComplete = Mathf.Min(100, 100.0f * achievements.increment/achievement.maxIncrementIfAny);
+			float percentComplete = Mathf.Min(100, 100.0f * saved.increment/achievement.maxIncrementIfAny);
 			return gameServiceManager.UnlockAchievement(achievement.gameServiceId, percentComplete);
 		}
 
@@ -128,11 +128,11 @@ public class AchievementManager : SbAbstractManager {
 			return playerStateManager.savedAchievements[id];
 		}
 		
-		SavedAchievements loc = new SavedAchievements();
-		loc.id = id;
+		SavedAchievements saved = new SavedAchievements();
+		saved.id = id;
 		
-		playerStateManager.savedAchievements[id] = loc;
-		return loc;
+		playerStateManager.savedAchievements[id] = saved;
+		return saved;
 	}
 
 	public bool IsActive() {

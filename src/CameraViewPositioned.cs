@@ -50,16 +50,16 @@ public class CameraViewPositioned : MonoBehaviour {
     Vector2 pos = new Vector2();
     switch (position) {
       case Position.left:
-        // Viewport (0,0) is the camera's bottom-left corner, so v.x is the left edge in world
-        // space and the offset moves further left.
-        Vector3 v = referenceCamera.ViewportToWorldPoint(new Vector2(0f,0f));
-        pos.x = v.x - offsetX;
+        // Viewport (0,0) is the camera's bottom-left corner, so leftEdge.x is the left edge in
+        // world space and the offset moves further left.
+        Vector3 leftEdge = referenceCamera.ViewportToWorldPoint(new Vector2(0f,0f));
+        pos.x = leftEdge.x - offsetX;
         break;
       case Position.right:
-        // Viewport (1,1) is the top-right corner, so _v.x is the right edge and the offset moves
-        // further right.
-        Vector3 _v = referenceCamera.ViewportToWorldPoint(new Vector2(1f,1f));
-        pos.x = _v.x + offsetX;
+        // Viewport (1,1) is the top-right corner, so rightEdge.x is the right edge and the offset
+        // moves further right.
+        Vector3 rightEdge = referenceCamera.ViewportToWorldPoint(new Vector2(1f,1f));
+        pos.x = rightEdge.x + offsetX;
         break;
     }
     

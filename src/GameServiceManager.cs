@@ -11,9 +11,9 @@ public class GameServiceManager : SbAbstractManager {
 
 	public string clientId;
 	public static GameServiceManager Get() { 
-		GameServiceManager lmInstance = SbManagerProvider.Get<GameServiceManager>();
-		lmInstance.Initialize();
-		return lmInstance;
+		GameServiceManager instance = SbManagerProvider.Get<GameServiceManager>();
+		instance.Initialize();
+		return instance;
 	}
 
 	void Awake() {
