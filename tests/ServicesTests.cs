@@ -1,6 +1,6 @@
-// Issue 5's jobs, played from the start: the game-services buttons on scripts (host/), the rest
-// in-process through the start's own scene builders, where a player taps the items at the screen
-// points of the live objects.
+// The game services' jobs and the rules that need a running game, played from the start: the
+// game-services buttons on scripts (host/), the rest in-process through the start's own scene
+// builders, where a player taps the items at the screen points of the live objects.
 using System;
 using System.Collections.Generic;
 using System.IO;
